@@ -41,8 +41,8 @@ internal class SendRepeatCommand
 
     private void m_timeOut_Tick(object sender, EventArgs e)
     {
-        // The timer is stopped while handlers run so a slow handler cannot queue another tick; it
-        // restarts only after a resend.
+        // The timer is stopped on each tick; it restarts before a resend, so an error in a handler
+        // cannot stop the resends or the timeout.
         m_timeOut.Enabled = false;
 
         // Post-increment compares the old count, so the initial send plus up to
@@ -53,9 +53,9 @@ internal class SendRepeatCommand
             try
             {
                 // With no subscriber the event is null and the call throws; the catch swallows it,
-                // and the timer stays stopped.
-                RetryCommandEvent(m_command);
+                // and the timer, already restarted, goes on to the timeout.
                 m_timeOut.Enabled = true;
+                RetryCommandEvent(m_command);
             }
 
             catch (NullReferenceException)

@@ -58,6 +58,20 @@ public class SendRepeatCommandTests
     }
 
     [Fact]
+    public void HandlerErrorDoesNotStopResendsOrTimeOut()
+    {
+        var command = new SendRepeatCommand(20, 2);
+        int sends = 0, timeOuts = 0;
+        command.RetryCommandEvent += c => { if (++sends == 2) throw new NullReferenceException(); };
+        command.TimeOutCommandEvent += c => timeOuts++;
+
+        command.SendCommand("A");
+        Pump(() => timeOuts == 1);
+        Assert.Equal(3, sends);
+        Assert.Equal(1, timeOuts);
+    }
+
+    [Fact]
     public void NoHandlerThrowsNothing()
     {
         var command = new SendRepeatCommand(20, 1);
